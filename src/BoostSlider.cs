@@ -102,8 +102,9 @@ namespace AnimeWin
         bool IMessageFilter.PreFilterMessage(ref Message m)
         {
             const int WM_KEYDOWN = 0x100;
+            if (m.Msg != WM_KEYDOWN || m.HWnd != Handle) return false;
             var key = (Keys)(int)m.WParam & Keys.KeyCode;
-            if (m.Msg != WM_KEYDOWN || m.HWnd != Handle || !IsInputKey(key)) return false;
+            if (!IsInputKey(key)) return false;
             OnKeyDown(new KeyEventArgs(key));
             return true;
         }
