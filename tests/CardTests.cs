@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Xunit;
@@ -104,10 +103,9 @@ namespace AnimeWin.Tests
             Assert.True(((IMessageFilter)slider).PreFilterMessage(ref m));
         }
 
-        private static void Mouse(Control c, string method, int x)
+        private static void Mouse(Control c, string handler, int x)
         {
-            typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(c, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, c.Height / 2, 0) });
+            Ui.Raise(c, handler, new MouseEventArgs(MouseButtons.Left, 1, x, c.Height / 2, 0));
         }
 
         [Fact]

@@ -26,9 +26,12 @@ namespace AnimeWin.Tests
         public static Button Button(Control root, string text) { return Find<Button>(root, b => b.Text == text); }
 
         /// <summary>A click as the control receives it from the mouse.</summary>
-        public static void Click(Control c)
+        public static void Click(Control c) { Raise(c, "OnClick", EventArgs.Empty); }
+
+        /// <summary>Calls the control's protected On… handler, as its input would.</summary>
+        public static void Raise(Control c, string handler, EventArgs e)
         {
-            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
+            typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { e });
         }
 
         /// <summary>The one private field of type T, for parts that live outside the control tree.</summary>
