@@ -87,6 +87,13 @@ namespace AnimeWin
             return _page.AddScriptToExecuteOnDocumentCreated(script);
         }
 
+        /// <summary>The cards are not among the form's controls, so the form disposes them itself.</summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) { _zoomCard.Dispose(); _boostCard.Dispose(); }
+            base.Dispose(disposing);
+        }
+
         /// <summary>Ctrl + «+» / «−» step the zoom and Ctrl + 0 resets it, as the zoom card's note says.</summary>
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
