@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -59,7 +58,7 @@ namespace AnimeWin
             _slider.ValueChanged += () =>
             {
                 UpdateValue();
-                var c = Changed; if (c != null) c(_slider.Value);
+                Changed?.Invoke(_slider.Value);
             };
 
             var min = SmallLabel("100%", new Point(S(14), S(80)), ContentAlignment.TopLeft, S(60));

@@ -33,7 +33,7 @@ namespace AnimeWin
                 value = Math.Max(Min, Math.Min(Max, value));
                 if (value == _value) return;
                 _value = value; Invalidate();
-                var vc = ValueChanged; if (vc != null) vc();
+                ValueChanged?.Invoke();
             }
         }
 

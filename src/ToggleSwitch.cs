@@ -28,7 +28,7 @@ namespace AnimeWin
             get { return _on; }
             // Returns early on an unchanged value, so CheckedChanged fires only on a real change,
             // after the repaint is queued.
-            set { if (value == _on) return; _on = value; Invalidate(); var cc = CheckedChanged; if (cc != null) cc(); }
+            set { if (value == _on) return; _on = value; Invalidate(); CheckedChanged?.Invoke(); }
         }
 
         protected override void OnPaint(PaintEventArgs e)

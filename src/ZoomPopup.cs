@@ -128,7 +128,7 @@ namespace AnimeWin
         private Button Btn(string text, Rectangle r, float pt)
         {
             Color idle = Light(_back, 22);
-            var b = new Button
+            return new Button
             {
                 Text = text, Bounds = r, FlatStyle = FlatStyle.Flat,
                 Font = Dpi.Font("Segoe UI Semibold", pt, FontStyle.Regular),
@@ -136,7 +136,6 @@ namespace AnimeWin
                 TabStop = false, Cursor = NativeMethods.HandCursor, UseMnemonic = false,
                 FlatAppearance = { BorderSize = 0, MouseOverBackColor = Light(idle, 16), MouseDownBackColor = _accent }
             };
-            return b;
         }
 
         public int Zoom
