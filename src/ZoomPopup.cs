@@ -9,7 +9,7 @@ namespace AnimeWin
     {
         private readonly Label _value;
         private readonly Button _minus, _plus, _reset;
-        private readonly ToggleSwitch _cursor;
+        private readonly ToggleSwitch _cursorSwitch;
         private readonly Color _back, _accent;
         /// <summary>
         /// Set while BigCursor is assigned from code, so only user toggles raise BigCursorChanged.
@@ -78,16 +78,16 @@ namespace AnimeWin
             };
 
             int cy = sep.Bottom + S(12);
-            _cursor = new ToggleSwitch
+            _cursorSwitch = new ToggleSwitch
             {
                 Location = new Point(w - S(16) - S(46), cy + S(2)), Size = new Size(S(46), S(24)),
                 BackColor = back, Accent = accent, Track = Light(back, 40)
             };
             // Assigned before the handler is attached, so the initial state raises no
             // BigCursorChanged.
-            _cursor.Checked = bigCursor;
-            _cursor.CheckedChanged += () => { if (!_quiet) BigCursorChanged?.Invoke(_cursor.Checked); };
-            var cl = new Label
+            _cursorSwitch.Checked = bigCursor;
+            _cursorSwitch.CheckedChanged += () => { if (!_quiet) BigCursorChanged?.Invoke(_cursorSwitch.Checked); };
+            var cursorCaption = new Label
             {
                 Text = "Крупный курсор", Font = Dpi.Font("Segoe UI Semibold", 10f, FontStyle.Regular),
                 ForeColor = Color.FromArgb(235, 235, 240), AutoSize = false,
@@ -96,8 +96,8 @@ namespace AnimeWin
             };
             // Clicking the caption toggles the switch through the same path, so it raises
             // BigCursorChanged too.
-            cl.Click += (s, a) => _cursor.Checked = !_cursor.Checked;
-            var cn = new Label
+            cursorCaption.Click += (s, a) => _cursorSwitch.Checked = !_cursorSwitch.Checked;
+            var cursorNote = new Label
             {
                 Text = "Большая белая стрелка с чёрной обводкой на страницах — её легче найти на большом экране."
                      + " Размер учитывает «Размер указателя» Windows.",
@@ -108,8 +108,8 @@ namespace AnimeWin
 
             // The final height comes from the last label and must be set before the host copies
             // Body.Size.
-            Body.Height = cn.Bottom + S(10);
-            Body.Controls.AddRange(new Control[] { title, _minus, _value, _plus, _reset, note, sep, _cursor, cl, cn });
+            Body.Height = cursorNote.Bottom + S(10);
+            Body.Controls.AddRange(new Control[] { title, _minus, _value, _plus, _reset, note, sep, _cursorSwitch, cursorCaption, cursorNote });
 
             var host = new ToolStripControlHost(Body)
             {
@@ -159,9 +159,9 @@ namespace AnimeWin
 
         public bool BigCursor
         {
-            get { return _cursor.Checked; }
+            get { return _cursorSwitch.Checked; }
             // _quiet is raised only for this assignment.
-            set { _quiet = true; _cursor.Checked = value; _quiet = false; }
+            set { _quiet = true; _cursorSwitch.Checked = value; _quiet = false; }
         }
 
         private sealed class FlatRenderer : ToolStripProfessionalRenderer
